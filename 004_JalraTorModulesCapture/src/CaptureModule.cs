@@ -1,4 +1,3 @@
-using JalraTor.Modules.Capture.Views;
 using Prism.Ioc;
 using Prism.Modularity;
 

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using JalraTor.Core;
-using JalraTor.Core.Base;
 using JalraTor.Core.Mvvm;
 using JalraTor.Core.Objects;
 using JalraTor.Core.Services.Interfaces;

@@ -1,6 +1,5 @@
 using System.Windows;
 using JalraTor.Core;
-using JalraTor.Core.Base;
 using JalraTor.Core.Mvvm;
 using JalraTor.Core.Objects;
 using JalraTor.Core.Services.Interfaces;

@@ -15,7 +15,6 @@ using Prism.Regions;
 using RestSharp;
 using Mes.Domain.Entities;
 using Mes.Domain.Dto.Moderadores;
-using Mes.Domain.Dto.Permisos;
 using Mes.Domain.Entities.Enums;
 using Mes.Domain.Services;
 
@@ -154,7 +153,7 @@ namespace JalraTor.Modules.Escuelas.ViewModels
                         Roles = permissions
                     };
 
-                    moderador = await requestor.SendRequest<Moderador>(Method.POST, "api/Moderadores", moderadorDto);
+                    moderador = await requestor.SendRequest<Moderador>(Method.Post, "api/Moderadores", moderadorDto);
                 }
                 else
                 {
@@ -170,7 +169,7 @@ namespace JalraTor.Modules.Escuelas.ViewModels
                         Roles = permissions
                     };
 
-                    moderador = await requestor.SendRequest<Moderador>(Method.PUT, "api/Moderadores", moderadorDto);
+                    moderador = await requestor.SendRequest<Moderador>(Method.Put, "api/Moderadores", moderadorDto);
                 }
 
                 // The progress bar is turned off before any message box, because MessageBox.Show

@@ -103,8 +103,9 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         this.session = session;
         this.eventAggregator = eventAggregator;
 
-        // The visibility of the print selector changes only when a SetPermissionEvent arrives
-        // after construction. Until then it stays Collapsed.
+        // This view model is created after login published SetPermissionEvent, so the session's
+        // permissions are applied once here; a later event applies again.
+        HandleSetPermission(session.Permisos);
         eventAggregator.GetEvent<SetPermissionEvent>().Subscribe(HandleSetPermission);
     }
 
@@ -152,7 +153,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
             Base64String = Convert.ToBase64String(capturedFoto)
         };
 
-        var newFileName = await requestor.SendRequest<string>(Method.PUT, $"api/Escuelas/Profesores/UpsertFoto", fotoUpsert);
+        var newFileName = await requestor.SendRequest<string>(Method.Put, $"api/Escuelas/Profesores/UpsertFoto", fotoUpsert);
 
         // The progress bar is cleared before the result is checked, so both the success path and
         // the error path hide it.
@@ -200,7 +201,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
             Base64String = Convert.ToBase64String(bytesImage)
         };
 
-        var newFileName = await requestor.SendRequest<string>(Method.PUT, $"api/Escuelas/Profesores/UpsertFoto", fotoUpsert);
+        var newFileName = await requestor.SendRequest<string>(Method.Put, $"api/Escuelas/Profesores/UpsertFoto", fotoUpsert);
 
         eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);
 
@@ -270,7 +271,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
                     AgregadoPor = session.ModeradorId
                 };
 
-                profesorResult = await requestor.SendRequest<Profesor?>(Method.POST, $"api/Escuelas/Profesores", insertProfesor);
+                profesorResult = await requestor.SendRequest<Profesor?>(Method.Post, $"api/Escuelas/Profesores", insertProfesor);
             }
             else // EDITAR
             {
@@ -288,7 +289,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
                     ModificadoPor = session.ModeradorId
                 };
 
-                profesorResult = await requestor.SendRequest<Profesor?>(Method.PUT, $"api/Escuelas/Profesores", updateProfesor);
+                profesorResult = await requestor.SendRequest<Profesor?>(Method.Put, $"api/Escuelas/Profesores", updateProfesor);
             }
 
             // Any exception thrown after this point leaves the progress bar shown, because the
@@ -300,7 +301,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
                 MessageBox.Show("El profesor se guardó con éxito.");
                 // The save response is used only for its Id. The form is then refreshed with a
                 // fresh GET, which returns the ProfesoresOutput shape the view binds to.
-                var updatedProfesor = await requestor.SendRequest<ProfesoresOutput>(Method.GET, $"api/Escuelas/Profesores/{profesorResult.Id}", null);
+                var updatedProfesor = await requestor.SendRequest<ProfesoresOutput>(Method.Get, $"api/Escuelas/Profesores/{profesorResult.Id}", null);
                 ProfesorOutput = updatedProfesor;
             }
             else
@@ -324,7 +325,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
     /// </summary>
     async void ExecuteImprimirCredencial()
     {
-        var allCredenciales = await requestor.SendRequest<List<Credencial>>(Method.GET, $"api/Credenciales/{session.EscuelaId}", null);
+        var allCredenciales = await requestor.SendRequest<List<Credencial>>(Method.Get, $"api/Credenciales/{session.EscuelaId}", null);
         // The design is picked by an exact, case-sensitive name match, and the first match wins.
         var profesoresCredencial = allCredenciales.Where(x => x.Nombre == "Profesores").FirstOrDefault();
         if (profesoresCredencial == null)
@@ -353,7 +354,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
 
         var fetchedGroups = await requestor.SendRequest<List<Mes.Domain.Dto.Escuelas.GruposOutputDto>>(
-            Method.GET, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}", null
+            Method.Get, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}", null
         );
         Grupos = fetchedGroups != null
             ? new List<Mes.Domain.Dto.Escuelas.GruposOutputDto>(fetchedGroups)

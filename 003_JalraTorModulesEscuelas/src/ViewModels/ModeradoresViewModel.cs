@@ -88,7 +88,7 @@ public class ModeradoresViewModel : BindableBase, INavigationAware
 
             this.eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
 
-            var moderadoresList = await requestor.SendRequest<List<ModeradorOutput>>(Method.GET,
+            var moderadoresList = await requestor.SendRequest<List<ModeradorOutput>>(Method.Get,
                                     $"api/Moderadores/xEscuela/{session.EscuelaId}", null);
 
             if (moderadoresList == null)

@@ -88,7 +88,7 @@ public class ProfesoresViewModel : BindableBase, INavigationAware
 
             // Obtener lista de profesores
             var profesoresList = await requestor.SendRequest<List<Mes.Domain.Dto.Escuelas.ProfesoresOutput>>(
-                Method.GET, $"api/Escuelas/Profesores/xEscuela/{session.EscuelaId}", null);
+                Method.Get, $"api/Escuelas/Profesores/xEscuela/{session.EscuelaId}", null);
 
             // Verificar respuesta
             if (profesoresList == null)

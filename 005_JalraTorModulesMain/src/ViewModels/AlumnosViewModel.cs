@@ -1,7 +1,6 @@
 using Mes.Domain.Dto.Alumnos;
 using JalraTor.Core.Helpers;
 using JalraTor.Core.Objects;
-using JalraTor.Core.ResourceStrings;
 using JalraTor.Core.Services.Interfaces;
 using Prism.Commands;
 using Prism.Events;

@@ -123,7 +123,7 @@ namespace JalraTor.Modules.Main.ViewModels
             try
             {
                 var resultado = await requestor.SendRequest<List<TutorOutPut>>(
-                    Method.GET,
+                    Method.Get,
                     "api/Alumnos/AsignarTutor/Busqueda/" + SearchText
                 );
 
@@ -193,7 +193,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 };
 
                 var insertado = await requestor.SendRequest<RegistrarAlumnoTutorDto>(
-                    Method.POST,
+                    Method.Post,
                     $"api/Alumnos/AsignarTutor",
                     asignarDto
                 );
@@ -204,7 +204,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     // The student is fetched again so the profile shows the new guardian; the
                     // navigation parameter may be null if this fetch returns nothing.
                     var alumnoActualizado = await requestor.SendRequest<AlumnosOutput>(
-                        Method.GET,
+                        Method.Get,
                         $"api/Alumnos/{parameterAlumno.Id}"
                     );
 
@@ -255,7 +255,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 };
 
                 var tutorInsertado = await requestor.SendRequest<TutorOutPut>(
-                    Method.POST,
+                    Method.Post,
                     "api/Alumnos/Tutores",
                     nuevoTutor
                 );
@@ -277,7 +277,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 };
 
                 var insertado = await requestor.SendRequest<RegistrarAlumnoTutorDto>(
-                    Method.POST,
+                    Method.Post,
                     "api/Alumnos/AsignarTutor",
                     asignarDto
                 );
@@ -291,7 +291,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 }
 
                 var alumnoActualizado = await requestor.SendRequest<AlumnosOutput>(
-                    Method.GET,
+                    Method.Get,
                     $"api/Alumnos/{parameterAlumno.Id}"
                 );
 

@@ -161,7 +161,7 @@ namespace JalraTor.Modules.Main.ViewModels
                         AgregadoPor = session.ModeradorId
                     };
                     // A null result means the save failed and is reported below.
-                    result = await requestor.SendRequest<AlumnosOutput>(Method.POST, "api/Alumnos", insertAlumnoDto);
+                    result = await requestor.SendRequest<AlumnosOutput>(Method.Post, "api/Alumnos", insertAlumnoDto);
                     
                 }
                 else
@@ -209,7 +209,7 @@ namespace JalraTor.Modules.Main.ViewModels
             eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
             // 1) Traer grupos de la escuela
             var gruposFromServer =
-                await requestor.SendRequest<List<GruposOutputDto>>(Method.GET, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}");
+                await requestor.SendRequest<List<GruposOutputDto>>(Method.Get, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}");
 
             // Copies into a new list, so a null response becomes an empty list and falls into the
             // no-groups branch.

@@ -98,7 +98,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 // so the URL ends in "xEscuela?ids=5".
                 string _ids = string.Join("&", ids.Select(id => $"ids={id}"));
                 NotificacionesEscuela = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(
-                    Method.GET, $"api/Notificaciones/xEscuela?{_ids}");
+                    Method.Get, $"api/Notificaciones/xEscuela?{_ids}");
 
                 // A null response becomes an empty collection, so the bound list is never null
                 // after a successful load.
@@ -109,7 +109,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 // 2) Obtener Grupos de la Escuela
                 // ---------------------------
                 List<GruposOutputDto> grupos = await requestor.SendRequest<List<GruposOutputDto>>(
-                    Method.GET, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}");
+                    Method.Get, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}");
                 if (grupos == null) grupos = new List<GruposOutputDto>();
 
                 // Extraer sólo los IDs en una lista
@@ -126,7 +126,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     // 3) Llamar a NotificacionesGrupo con varios idg
                     // ---------------------------
                     NotificacionesGrupo = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(
-                        Method.GET,
+                        Method.Get,
                         $"api/Notificaciones/xGrupo?{_idsg}"
                     );
                     if (NotificacionesGrupo == null)
@@ -142,7 +142,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 // 4) Obtener Alumnos de la Escuela
                 // ---------------------------
                 List<AlumnosOutput> alumnos = await requestor.SendRequest<List<AlumnosOutput>>(
-                    Method.GET, $"api/Alumnos/xEscuela/{session.EscuelaId}"
+                    Method.Get, $"api/Alumnos/xEscuela/{session.EscuelaId}"
                 );
                 if (alumnos == null) alumnos = new List<AlumnosOutput>();
 
@@ -159,7 +159,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     // 5) Llamar a NotificacionesAlumno con varios ida
                     // ---------------------------
                     NotificacionesAlumno = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(
-                        Method.GET,
+                        Method.Get,
                         $"api/Notificaciones/xAlumno?{_idsa}"
                     );
                     if (NotificacionesAlumno == null)

@@ -17,7 +17,6 @@ using Mes.Domain.Entities;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows;
-using JalraTor.Modules.Capture.Services;
 using Mes.Domain.Entities.Enums;
 using System.Diagnostics;
 using JalraTor.Modules.Main.Windows;
@@ -143,15 +142,16 @@ namespace JalraTor.Modules.Main.ViewModels
             this.session = session;
             this.regionManager = regionManager;
             this.eventAggregator = eventAggregator;
-            // The subscription is made once per instance, so the print button's visibility depends
-            // on permission events published while this instance exists.
+            // This view model is created after login published SetPermissionEvent, so the session's
+            // permissions are applied once here; a later event applies again.
+            HandleSetPermission(session.Permisos);
             eventAggregator.GetEvent<SetPermissionEvent>().Subscribe(HandleSetPermission);
         }
         #endregion
 
         /// <summary>
-        /// Runs whenever SetPermissionEvent is published after construction; the print option stays
-        /// collapsed until an event containing Rol.Director arrives.
+        /// Runs from the constructor with the session's permissions and whenever SetPermissionEvent
+        /// is published; only Rol.Director shows the print option.
         /// </summary>
         private async void HandleSetPermission(List<Rol> permisos)
         {

@@ -145,7 +145,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 };
                 // A null result here falls through to the failure message below, the same as an
                 // exception. The progress bar is cleared in finally on every path.
-                result = await _requestor.SendRequest<TutorOutPut>(Method.PUT, "api/Alumnos/Tutores", dt);
+                result = await _requestor.SendRequest<TutorOutPut>(Method.Put, "api/Alumnos/Tutores", dt);
             }
             catch (Exception ex)
             {
@@ -209,7 +209,7 @@ namespace JalraTor.Modules.Main.ViewModels
             // Unlike GuardarCambios there is no try/finally here. If the request throws, the
             // progress bar stays shown and the async void method raises the exception on the UI
             // context.
-            var result_1 = await _requestor.SendRequest<string>(Method.PUT, "api/Alumnos/Tutores/UpsertFoto", dt);
+            var result_1 = await _requestor.SendRequest<string>(Method.Put, "api/Alumnos/Tutores/UpsertFoto", dt);
             
             _eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);
             
@@ -248,7 +248,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 Base64String = Convert.ToBase64String(saveBytes),
             };
             // No progress bar is published for this upload, unlike in TomarFoto.
-            var result = await _requestor.SendRequest<string>(Method.PUT, "api/Alumnos/Tutores/UpsertFoto", dt);
+            var result = await _requestor.SendRequest<string>(Method.Put, "api/Alumnos/Tutores/UpsertFoto", dt);
             if (result == null)
             {
                 MessageBox.Show("Error subiendo la foto!");

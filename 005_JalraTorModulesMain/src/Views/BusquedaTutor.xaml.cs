@@ -1,4 +1,3 @@
-using Mes.Domain.Utils;
 
 using System.Windows.Controls;
 

@@ -52,7 +52,7 @@ namespace JalraTor.Modules.Main.Windows
         /// </summary>
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            EscuelasOutPut EscuelaOut = (await requestor.SendRequest<EscuelasOutPut>(Method.GET, $"api/Escuelas/{session.EscuelaId}"));
+            EscuelasOutPut EscuelaOut = (await requestor.SendRequest<EscuelasOutPut>(Method.Get, $"api/Escuelas/{session.EscuelaId}"));
             Escuela = EscuelaOut;
         }
         /// <summary>

@@ -45,7 +45,7 @@ namespace JalraTor.Modules.Main.Windows
         {
             combo_tieneRes.ItemsSource = comboOptions;
             // The route takes the tutor id first, then the student id.
-            AlumnoTutorOutput alumnoTutorOutput = await requestor.SendRequest<AlumnoTutorOutput>(Method.GET, $"api/AlumnosTutores/{tutorId}/{alumnoId}");
+            AlumnoTutorOutput alumnoTutorOutput = await requestor.SendRequest<AlumnoTutorOutput>(Method.Get, $"api/AlumnosTutores/{tutorId}/{alumnoId}");
             alumnoTutor = alumnoTutorOutput;
             lbl_Alumo.Content = alumnoTutor.Alumno.Nombre + " " + alumnoTutor.Alumno.Apellidos;
             lbl_tutor.Content = alumnoTutor.Tutor.Nombre + " " + alumnoTutor.Tutor.Apellido;
@@ -68,7 +68,7 @@ namespace JalraTor.Modules.Main.Windows
 
             };
             // The response is not used; the dialog closes with true once the PUT completes.
-            await requestor.SendRequest<AlumnoTutorOutput>(Method.PUT, $"api/AlumnosTutores", alumnoTutorDto);
+            await requestor.SendRequest<AlumnoTutorOutput>(Method.Put, $"api/AlumnosTutores", alumnoTutorDto);
             MessageBox.Show("Los cambios se guardaron con exito");
             DialogResult = true;
         }

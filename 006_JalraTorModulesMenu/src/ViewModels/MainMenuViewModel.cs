@@ -118,6 +118,15 @@ namespace JalraTor.Modules.Menu.ViewModels
             regionManager.RequestNavigate(RegionNames.ContentRegion, ViewNames.IUAlumnoView);
         }
 
+        private DelegateCommand _navTutores;
+        public DelegateCommand NavTutores =>
+            _navTutores ?? (_navTutores = new DelegateCommand(ExecuteNavTutores));
+
+        void ExecuteNavTutores()
+        {
+            regionManager.RequestNavigate(RegionNames.ContentRegion, ViewNames.TutoresView);
+        }
+
         private DelegateCommand _navNotificaciones;
         public DelegateCommand NavNotificaciones =>
             _navNotificaciones ?? (_navNotificaciones = new DelegateCommand(ExecuteNavNotificaciones));
