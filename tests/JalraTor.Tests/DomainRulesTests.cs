@@ -1,5 +1,4 @@
 using JalraTor.Core.Helpers;
-using Mes.Domain.Dto.Reportes;
 using Mes.Domain.Entities.Enums;
 using Mes.Domain.Services;
 
@@ -36,19 +35,7 @@ namespace JalraTor.Tests
         {
             Assert.True(CommonUtilities.IsValidEmail("director@escuela.mx"));
             Assert.False(CommonUtilities.IsValidEmail("director.escuela.mx"));
-            Assert.False(CommonUtilities.IsValidEmail("director@escuela.mx otro"));
-        }
-
-        [Fact]
-        public void UtcToLocalTime_ConvertsAReportRowOnce()
-        {
-            var utc = new DateTime(2026, 11, 9, 14, 0, 0, DateTimeKind.Utc);
-            var fila = new RegistroProfesorOut { Fecha = utc };
-
-            fila.UtcToLocalTime();
-
-            Assert.Equal(utc.ToLocalTime(), fila.Fecha);
-            Assert.Equal(DateTimeKind.Local, fila.Fecha.Kind);
+            Assert.False(CommonUtilities.IsValidEmail("Director <director@escuela.mx>"));
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Mes.Domain.Dto.Reportes
     /// <summary>
     /// One attendance record of a report; the API sends Fecha in UTC.
     /// </summary>
-    public class RegistroAlumnoOut
+    public abstract class RegistroOut
     {
         public string Nombre { get; set; }
         public int GrupoId { get; set; }
@@ -48,14 +48,11 @@ namespace Mes.Domain.Dto.Reportes
         public void UtcToLocalTime() => Fecha = DateTime.SpecifyKind(Fecha, DateTimeKind.Utc).ToLocalTime();
     }
 
-    public class RegistroProfesorOut
+    public class RegistroAlumnoOut : RegistroOut
     {
-        public string Nombre { get; set; }
-        public int GrupoId { get; set; }
-        public string Grupo { get; set; }
-        public string Turno { get; set; }
-        public DateTime Fecha { get; set; }
+    }
 
-        public void UtcToLocalTime() => Fecha = DateTime.SpecifyKind(Fecha, DateTimeKind.Utc).ToLocalTime();
+    public class RegistroProfesorOut : RegistroOut
+    {
     }
 }
