@@ -29,26 +29,13 @@ public static class ViewModelLocator
     /// <summary>Creates view models; set by PrismApplication before the shell is created.</summary>
     internal static Func<Type, object> Resolver { get; set; }
 
-    /// <summary>
-    /// Wires a view that neither set AutoWireViewModel nor has a DataContext (the shell and
-    /// views shown in regions); a view without a matching view model is left as it is.
-    /// </summary>
-    internal static void AutoWireIfUnset(FrameworkElement view)
-    {
-        if (view.DataContext == null
-            && view.ReadLocalValue(AutoWireViewModelProperty) == DependencyProperty.UnsetValue)
-        {
-            Wire(view, required: false);
-        }
-    }
-
     private static void OnAutoWireViewModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (e.NewValue is true && d is FrameworkElement view && !DesignerProperties.GetIsInDesignMode(view))
-            Wire(view, required: true);
+            Wire(view);
     }
 
-    private static void Wire(FrameworkElement view, bool required)
+    private static void Wire(FrameworkElement view)
     {
         // No resolver outside a running PrismApplication (e.g. a designer): nothing to wire with.
         if (Resolver == null)
@@ -58,12 +45,8 @@ public static class ViewModelLocator
         string viewModelName = viewType.FullName.Replace(".Views.", ".ViewModels.") + "ViewModel";
         Type viewModelType = viewType.Assembly.GetType(viewModelName);
         if (viewModelType == null)
-        {
-            if (required)
-                throw new InvalidOperationException(
-                    $"AutoWireViewModel is set on {viewType.FullName}, but its assembly has no type {viewModelName}.");
-            return;
-        }
+            throw new InvalidOperationException(
+                $"AutoWireViewModel is set on {viewType.FullName}, but its assembly has no type {viewModelName}.");
 
         view.DataContext = Resolver(viewModelType);
     }

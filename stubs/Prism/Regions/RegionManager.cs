@@ -5,7 +5,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Prism.Ioc;
-using Prism.Mvvm;
 
 namespace Prism.Regions;
 
@@ -116,10 +115,7 @@ public class RegionManager : IRegionManager
 
     private object CreateView(string viewName)
     {
-        object view = container.Resolve(typeof(object), viewName);
-        if (view is FrameworkElement element)
-            ViewModelLocator.AutoWireIfUnset(element);
-        return view;
+        return container.Resolve(typeof(object), viewName);
     }
 
     private static INavigationAware GetNavigationAware(object view)

@@ -54,10 +54,7 @@ public abstract class PrismApplication : Application
 
         Window shell = CreateShell();
         if (shell != null)
-        {
             MainWindow = shell;
-            ViewModelLocator.AutoWireIfUnset(shell);
-        }
 
         foreach (Type moduleType in moduleCatalog.Modules)
         {
