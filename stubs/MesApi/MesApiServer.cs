@@ -358,8 +358,8 @@ public static class MesApiServer
         AlumnoTutorOutput LinkOut(AlumnoTutorRow l) => new()
         {
             Id = l.Id, Restricciones = l.Restricciones, Observaciones = l.Observaciones,
-            Alumno = db.Out(db.Alumnos.Find(a => a.Id == l.AlumnoId), false),
-            Tutor = db.Out(db.Tutores.Find(t => t.Id == l.TutorId), false)
+            Alumno = db.Out(db.Alumnos.Find(a => a.Id == l.AlumnoId), 0),
+            Tutor = db.Out(db.Tutores.Find(t => t.Id == l.TutorId), 0)
         };
         api.MapGet("AlumnosTutores/{tutorId:int}/{alumnoId:int}", (int tutorId, int alumnoId) =>
             db.AlumnosTutores.Find(l => l.TutorId == tutorId && l.AlumnoId == alumnoId) is { } l ? Results.Ok(LinkOut(l)) : Results.NotFound());
@@ -371,9 +371,10 @@ public static class MesApiServer
         });
 
         // ---- Notificaciones
+        // The lists answer the time in this server's local time, with its offset: the view shows Fecha as it comes.
         List<NotificacionesOutput> Notificaciones(Func<NotificacionRow, bool> which) =>
             db.Notificaciones.Where(which).OrderByDescending(n => n.Fecha)
-                .Select(n => new NotificacionesOutput { Subject = n.Subject, Text = n.Text, Fecha = Utc(n.Fecha) }).ToList();
+                .Select(n => new NotificacionesOutput { Subject = n.Subject, Text = n.Text, Fecha = Utc(n.Fecha).ToLocalTime() }).ToList();
         api.MapGet("Notificaciones/xEscuela", (int[] ids) =>
             Results.Ok(Notificaciones(n => n.EscuelaId is { } id && ids.Contains(id))));
         api.MapGet("Notificaciones/xGrupo", (int[] idg) =>

@@ -141,7 +141,9 @@ public class Store
 
     public static int NextId<T>(List<T> rows, Func<T, int> id) => rows.Count == 0 ? 1 : rows.Max(id) + 1;
 
-    // ---- projections into the wire DTOs (no cycles: nested students carry no guardians and vice versa)
+    // ---- projections into the wire DTOs. Nested students and guardians carry their own lists down to
+    // `depth` levels (no reference cycles): 3 is enough for the profile hops the screens offer,
+    // student -> guardian -> student and guardian -> student -> guardian.
 
     public ModeradorOutput Out(ModeradorRow m) => new()
     {
@@ -165,23 +167,24 @@ public class Store
         TipoProfesor = p.TipoProfesor, Estatus = p.Estatus, GruposEscuelas = Out(Grupos.FirstOrDefault(g => g.Id == p.GrupoId))
     };
 
-    public AlumnosOutput Out(AlumnoRow a, bool withTutores = true) => new()
+    public AlumnosOutput Out(AlumnoRow a, int depth = 3) => new()
     {
         Id = a.Id, Nombre = a.Nombre, Apellidos = a.Apellidos, Alergias = a.Alergias, Observaciones = a.Observaciones,
         Foto = a.Foto, FechaNacimiento = a.FechaNacimiento, Sexo = a.Sexo, TipoSangre = a.TipoSangre, Pagado = a.Pagado,
         Grupo = Out(Grupos.FirstOrDefault(g => g.Id == a.GrupoId)),
         Escuela = Escuelas.FirstOrDefault(e => e.Id == a.EscuelaId),
-        Tutores = withTutores
-            ? AlumnosTutores.Where(l => l.AlumnoId == a.Id).Select(l => Tutores.FirstOrDefault(t => t.Id == l.TutorId))
-                .Where(t => t != null).Select(t => Out(t, false)).ToList()
+        // A student's guardians carry the type stored on their link to this student.
+        Tutores = depth > 0
+            ? AlumnosTutores.Where(l => l.AlumnoId == a.Id).Select(l => (l, t: Tutores.FirstOrDefault(t => t.Id == l.TutorId)))
+                .Where(x => x.t != null).Select(x => Out(x.t, depth - 1, x.l.TipoTutor)).ToList()
             : null
     };
 
-    public TutorOutPut Out(TutorRow t, bool withAlumnos = true) => new()
+    public TutorOutPut Out(TutorRow t, int depth = 3, TipoTutores? tipoTutor = null) => new()
     {
         Id = t.Id, Nombre = t.Nombre, Apellido = t.Apellido, Telefono = t.Telefono, Email = t.Email, Foto = t.Foto,
-        TipoTutor = t.TipoTutor,
-        Alumnos = withAlumnos ? AlumnosDe(t).Select(a => Out(a, false)).ToList() : null
+        TipoTutor = tipoTutor ?? t.TipoTutor,
+        Alumnos = depth > 0 ? AlumnosDe(t).Select(a => Out(a, depth - 1)).ToList() : null
     };
 
     public IEnumerable<AlumnoRow> AlumnosDe(TutorRow t) =>

@@ -59,13 +59,18 @@ namespace JalraTor.Tests
             Assert.Equal(tutor.Id, Assert.Single(encontrados).Id);
 
             var asignado = await requestor.SendRequest<RegistrarAlumnoTutorDto>(Method.Post, "api/Alumnos/AsignarTutor",
-                new RegistrarAlumnoTutorDto { TutorId = tutor.Id, AlumnoId = 1, TipoTutor = TipoTutores.PADRE, AgregadoPor = session.ModeradorId });
+                new RegistrarAlumnoTutorDto { TutorId = tutor.Id, AlumnoId = 1, TipoTutor = TipoTutores.TUTOR, AgregadoPor = session.ModeradorId });
             Assert.NotNull(asignado);
 
+            // The profiles pass nested items on: student -> guardian -> student, guardian -> student -> guardian.
             var alumno = await requestor.SendRequest<AlumnosOutput>(Method.Get, "api/Alumnos/1");
-            Assert.Contains(alumno.Tutores, x => x.Id == tutor.Id);
+            var delAlumno = Assert.Single(alumno.Tutores, x => x.Id == tutor.Id);
+            Assert.Equal(TipoTutores.TUTOR, delAlumno.TipoTutor);
+            Assert.Contains(Assert.Single(delAlumno.Alumnos, x => x.Id == 1).Tutores, x => x.Id == tutor.Id);
             var tutores = await requestor.SendRequest<List<TutorOutPut>>(Method.Get, $"api/Alumnos/Tutores/xEscuela/{session.EscuelaId}");
-            Assert.Contains(Assert.Single(tutores, x => x.Id == tutor.Id).Alumnos, x => x.Id == 1);
+            var listado = Assert.Single(tutores, x => x.Id == tutor.Id);
+            Assert.Equal(TipoTutores.PADRE, listado.TipoTutor);
+            Assert.Contains(Assert.Single(Assert.Single(listado.Alumnos, x => x.Id == 1).Tutores, x => x.Id == tutor.Id).Alumnos, x => x.Id == 1);
 
             // RestriccionesWindow reads the link tutor first, then student.
             var link = await requestor.SendRequest<AlumnoTutorOutput>(Method.Get, $"api/AlumnosTutores/{tutor.Id}/1");

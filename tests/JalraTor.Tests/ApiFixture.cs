@@ -28,6 +28,7 @@ namespace JalraTor.Tests
                            { "id": 2, "nombre": "EVA", "apellidos": "RAMOS", "grupoId": 2, "escuelaId": 2 } ],
               "credenciales": [ { "escuelaId": 1, "nombre": "Principal", "urlCredencial": "credenciales/alumno" },
                                 { "escuelaId": 1, "nombre": "Profesores", "urlCredencial": "credenciales/profesor" } ],
+              "notificaciones": [ { "subject": "Junta", "text": "Junta de padres.", "escuelaId": 1, "fecha": "2026-11-10T15:00:00Z" } ],
               "registros": [
                 { "personaId": 1, "persona": "Alumno", "accion": "ENTRADA", "fecha": "2026-11-09T14:00:00Z" },
                 { "personaId": 1, "persona": "Alumno", "accion": "SALIDA", "fecha": "2026-11-09T20:00:00Z" },

@@ -30,6 +30,9 @@ namespace JalraTor.Tests
 
             var escuela = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(Method.Get, $"api/Notificaciones/xEscuela?ids={session.EscuelaId}");
             Assert.Contains(escuela, x => x.Subject == "Suspension" && x.Text == "No habra clases el lunes.");
+            // The list shows Fecha as it comes: the API answers it in local time.
+            var junta = Assert.Single(escuela, x => x.Subject == "Junta");
+            Assert.Equal((DateTimeKind.Local, new DateTime(2026, 11, 10, 15, 0, 0, DateTimeKind.Utc).ToLocalTime()), (junta.Fecha.Kind, junta.Fecha));
             var otra = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(Method.Get, "api/Notificaciones/xEscuela?ids=2");
             Assert.DoesNotContain(otra, x => x.Subject == "Suspension");
         }
