@@ -83,7 +83,17 @@ namespace JalraTor
                 return;
 
 
-            var updateInfo = mgr.CheckForUpdates();
+            UpdateInfo? updateInfo;
+            try
+            {
+                updateInfo = mgr.CheckForUpdates();
+            }
+            catch (Exception)
+            {
+                // An unreachable update source, e.g. when offline, skips the update and the app
+                // starts as installed.
+                return;
+            }
 
             // Null means no newer release is available at the update source.
             if (updateInfo == null)

@@ -35,6 +35,10 @@ namespace JalraTor.Tests
 
             var withoutToken = new Requestor(api.Url);
             Assert.Null(await withoutToken.SendRequest<List<EscuelasOutPut>>(Method.Get, "api/Escuelas"));
+
+            // An unreachable server also answers null, the failure every screen checks for.
+            var unreachable = new Requestor("http://127.0.0.1:1/");
+            Assert.Null(await unreachable.SendRequest<List<EscuelasOutPut>>(Method.Get, "api/Escuelas"));
         }
 
         [Fact]

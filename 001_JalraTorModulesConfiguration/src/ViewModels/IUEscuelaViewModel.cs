@@ -189,6 +189,7 @@ namespace JalraTor.Modules.Configuration.ViewModels
                 {
                     MessageBox.Show("No se encontraron ciudades disponibles.");
                     Ciudades = new ObservableCollection<CiudadOutput>();
+                    SelectedCiudad = null;
                     // This hides the indicator early; the finally block publishes false again,
                     // which keeps the indicator hidden.
                     eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);

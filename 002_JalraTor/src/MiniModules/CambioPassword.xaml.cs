@@ -55,11 +55,15 @@ namespace JalraTor.MiniModules
                 Password = pass_input1.Password.HashString(),
             };
 
-            // The response is not checked, so the success message and DialogResult follow whatever
-            // the requestor returns.
+            // A null response means the server did not change the password: the dialog stays open.
             var response = await requestor.SendRequest<ModeradorOutput>(Method.Put,
                                                                         "api/Moderadores/ChangePassword",
                                                                         updatePassword);
+            if (response == null)
+            {
+                MessageBox.Show("No se pudo actualizar la contraseña");
+                return;
+            }
 
             MessageBox.Show("La contraseña se actualizo con exito");
             // Setting DialogResult closes the dialog and makes ShowDialog return true to

@@ -191,10 +191,12 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         if (uploadFoto.Height > 800)
         {
             var newWidth = uploadFoto.Width * (800d / uploadFoto.Height);
+            using var original = uploadFoto;
             uploadFoto = Core.Services.Services.MediaUtils.ResizeImage(uploadFoto, (int)newWidth, 800);
         }
 
         var bytesImage = Core.Services.Services.MediaUtils.BitMapToBytes(uploadFoto);
+        uploadFoto.Dispose();
         var fotoUpsert = new UpsrtFotoDto
         {
             Id = profesorOutput.Id,
@@ -292,8 +294,6 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
                 profesorResult = await requestor.SendRequest<Profesor?>(Method.Put, $"api/Escuelas/Profesores", updateProfesor);
             }
 
-            // Any exception thrown after this point leaves the progress bar shown, because the
-            // catch does not clear it.
             eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);
 
             if (profesorResult != null)
@@ -311,6 +311,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         }
         catch (Exception ex)
         {
+            eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);
             System.Windows.MessageBox.Show($"Error al guardar cambios: {ex.Message}");
         }
     }
@@ -327,7 +328,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
     {
         var allCredenciales = await requestor.SendRequest<List<Credencial>>(Method.Get, $"api/Credenciales/{session.EscuelaId}", null);
         // The design is picked by an exact, case-sensitive name match, and the first match wins.
-        var profesoresCredencial = allCredenciales.Where(x => x.Nombre == "Profesores").FirstOrDefault();
+        var profesoresCredencial = allCredenciales?.Where(x => x.Nombre == "Profesores").FirstOrDefault();
         if (profesoresCredencial == null)
         {
             MessageBox.Show("No se encontro ningun diseño de impresion para esta escuela");

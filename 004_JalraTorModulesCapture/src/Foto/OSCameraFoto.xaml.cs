@@ -92,13 +92,15 @@ namespace JalraTor.Modules.Capture.Foto
             // Blocks the UI thread briefly before the still frame is read.
             Thread.Sleep(123);
 
-            Mat matrix = new();
+            using Mat matrix = new();
             frameSource.NextFrame(matrix);
 
             Bitmap? raw;
+            // Bitmap(Stream) needs its stream for the bitmap's life, so a copy is kept.
             using (MemoryStream memory = new(matrix.ToBytes(".png")))
+            using (Bitmap decoded = new(memory))
             {
-                raw = new Bitmap(memory);
+                raw = new Bitmap(decoded);
             }
 
             Bitmap? image = VisionService.SearchFace(raw);

@@ -16,8 +16,8 @@ public class VisionService
     {
         try
         {
-            Image<Bgr, byte> image2 = image.ToImage<Bgr, byte>();
-            CascadeClassifier cascadeClassifier = new CascadeClassifier("Resources/haarcascade_frontalface_default.xml");
+            using Image<Bgr, byte> image2 = image.ToImage<Bgr, byte>();
+            using CascadeClassifier cascadeClassifier = new CascadeClassifier("Resources/haarcascade_frontalface_default.xml");
             // Scale step 1.1 and three neighbours per hit; default sizes leave the minimum and
             // maximum face size unlimited.
             Rectangle[] faces = cascadeClassifier.DetectMultiScale(image2, 1.1, 3, default(Size), default(Size));

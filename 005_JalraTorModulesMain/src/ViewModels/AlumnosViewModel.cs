@@ -160,7 +160,8 @@ namespace JalraTor.Modules.Main.ViewModels
                 alumnosOutputBkp = response
                                       .Where(a =>
                                       !string.IsNullOrEmpty(a.Nombre) && 
-                                      !string.IsNullOrEmpty(a.Apellidos))
+                                      !string.IsNullOrEmpty(a.Apellidos) &&
+                                      a.Grupo != null)
                                       .Where(a => a.Nombre.ToUpper().Contains(SearchText.ToUpper()) || a.Apellidos.ToUpper().Contains(SearchText.ToUpper()))
                                       .OrderBy(a => a.Apellidos).ThenBy(a => a.Grupo.NombreGrupo)
                                       .ToList();

@@ -44,8 +44,8 @@ namespace JalraTor.Modules.Main.ViewModels
         #endregion
 
         #region Inputs
-        private DateTime selectedDate;
-        public DateTime SelectedDate
+        private DateTime? selectedDate;
+        public DateTime? SelectedDate
         {
             get { return selectedDate; }
             set { SetProperty(ref selectedDate, value); }
@@ -350,12 +350,14 @@ namespace JalraTor.Modules.Main.ViewModels
             {
                 var factor = 800.0 / foto.Height;
                 var witdh = foto.Width * factor;
+                using var original = foto;
                 foto = MediaUtils.ResizeImage(foto, (int)witdh, 800);
             }
 
             eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
 
             var fotoBytes = MediaUtils.BitMapToBytes(foto);
+            foto.Dispose();
             var fotoDto = new UpsrtFotoDto { Id = AlumnoOutput.Id, Base64String = Convert.ToBase64String(fotoBytes) };
             var result = await requestor.SendRequest<string>(RestSharp.Method.Put, "api/Alumnos/UpsertFoto", fotoDto);
 
@@ -392,7 +394,7 @@ namespace JalraTor.Modules.Main.ViewModels
 
             // Only the design named "Principal" is used; any other designs for the school are
             // ignored.
-            var selectCred = credenciales.Where(x => x.Nombre == "Principal").FirstOrDefault();
+            var selectCred = credenciales?.Where(x => x.Nombre == "Principal").FirstOrDefault();
 
             if (selectCred == null)
             {
@@ -475,7 +477,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     : TipoSangreNames.FirstOrDefault();
 
                 // Fecha
-                SelectedDate = alumno.FechaNacimiento ?? DateTime.Now;
+                SelectedDate = alumno.FechaNacimiento;
 
                 if (alumno.Tutores == null)
                 {
@@ -536,7 +538,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     ? AlumnoOutput.TipoSangre.ToString()
                     : TipoSangreNames.FirstOrDefault();
 
-                SelectedDate = AlumnoOutput.FechaNacimiento ?? DateTime.Now;
+                SelectedDate = AlumnoOutput.FechaNacimiento;
 
                 if (AlumnoOutput.Tutores == null)
                 {

@@ -238,9 +238,13 @@ namespace JalraTor.Modules.Main.ViewModels
             // upload becomes 600x800. Shorter images are sent at their original size. The width is
             // truncated toward zero by the int cast.
             if(file.Height>800)
+            {
+                using var original = file;
                 file = MediaUtils.ResizeImage(file, (int)(file.Width * (800.0 / file.Height)), 800);
+            }
             
             var saveBytes = MediaUtils.BitMapToBytes(file);
+            file.Dispose();
 
             var dt = new UpsrtFotoDto
             {

@@ -71,9 +71,9 @@ namespace JalraTor.Modules.Main.ViewModels
             {
                 if (value != DateTime.MinValue)
                 {
-                    // Example: a pick of 2024-03-10 14:30 becomes 2024-03-10 23:59. Records
-                    // stamped in the final minute after 23:59 fall outside the range.
-                    value = value.Date.AddDays(1).AddMinutes(-1); // Establece la hora un minuto antes del día siguiente, esto le da la hora de las 23:59
+                    // Example: a pick of 2024-03-10 14:30 becomes 2024-03-10 23:59:59.9999999, so
+                    // the range takes in the whole final day.
+                    value = value.Date.AddDays(1).AddTicks(-1); // Establece la hora un instante antes del día siguiente
                 }
                 SetProperty(ref fechaFinal, value);
             }
@@ -238,7 +238,7 @@ namespace JalraTor.Modules.Main.ViewModels
             fechaInicio = DateTime.Now.Date.AddDays(-1);
             // Matches what the FechaFinal setter would produce for today, set straight on the
             // field so no change notification fires during construction.
-            fechaFinal = DateTime.Now.Date.AddDays(1).AddMinutes(-1);
+            fechaFinal = DateTime.Now.Date.AddDays(1).AddTicks(-1);
             alumnosVisibility = Visibility.Collapsed;
             profesoresVisibility = Visibility.Collapsed;
             listaReporteAlumnos = new();
@@ -287,7 +287,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 case TiposReportes.LLEGADAS_ALUMNOS:
                     registrosRequestDto.Accion = AccionRegistro.ENTRADA;
 
-                    registroAlumnoOutsBackup = await requestor.SendRequest<List<RegistroAlumnoOut>>(Method.Post, "api/Reportes/RegistrosAlumnos", registrosRequestDto);
+                    registroAlumnoOutsBackup = await requestor.SendRequest<List<RegistroAlumnoOut>>(Method.Post, "api/Reportes/RegistrosAlumnos", registrosRequestDto) ?? new List<RegistroAlumnoOut>();
                     // Converts each record once, right after the fetch, because the filters later
                     // read from this same backup list.
                     registroAlumnoOutsBackup.ForEach(x => x.UtcToLocalTime());
@@ -305,7 +305,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 case TiposReportes.SALIDAS_ALUMNOS:
                     registrosRequestDto.Accion = AccionRegistro.SALIDA;
 
-                    registroAlumnoOutsBackup = await requestor.SendRequest<List<RegistroAlumnoOut>>(Method.Post, "api/Reportes/RegistrosAlumnos", registrosRequestDto);
+                    registroAlumnoOutsBackup = await requestor.SendRequest<List<RegistroAlumnoOut>>(Method.Post, "api/Reportes/RegistrosAlumnos", registrosRequestDto) ?? new List<RegistroAlumnoOut>();
                     registroAlumnoOutsBackup.ForEach(x => x.UtcToLocalTime());
                     ListaReportelumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup);
                     var selectorGruposAlumnosSalida = registroAlumnoOutsBackup.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
@@ -317,7 +317,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 case TiposReportes.LLEGADAS_PROFESORES:
                     registrosRequestDto.Accion = AccionRegistro.ENTRADA;
 
-                    registroProfesorOutsBackUp = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto);
+                    registroProfesorOutsBackUp = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto) ?? new List<RegistroProfesorOut>();
                     registroProfesorOutsBackUp.ForEach(x => x.UtcToLocalTime());
                     ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackUp);
                     var selectorGruposProfesoresEntrada = registroProfesorOutsBackUp.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
@@ -329,7 +329,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 case TiposReportes.SALIDAS_PROFESORES:
                     registrosRequestDto.Accion = AccionRegistro.SALIDA;
 
-                    registroProfesorOutsBackUp = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto);
+                    registroProfesorOutsBackUp = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto) ?? new List<RegistroProfesorOut>();
                     registroProfesorOutsBackUp.ForEach(x => x.UtcToLocalTime());
                     ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackUp);
                     var selectorGruposProfesoresSalida = registroProfesorOutsBackUp.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
@@ -348,11 +348,10 @@ namespace JalraTor.Modules.Main.ViewModels
         #region INavigationAware
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            // Resets to the first enum value and clears the selected text through the fields, so
-            // no notification or parsing happens; the view keeps whatever the combo box last
-            // showed until it rebinds.
+            // Resets to the first enum value and clears the selected text through the property, so
+            // the combo box shows no selection and consulting asks for a report type again.
             selectedTipoReporte = 0;
-            selectedReporte = null;
+            SelectedReporte = null;
             ClearState();
         }
 

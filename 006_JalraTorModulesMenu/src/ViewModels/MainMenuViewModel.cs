@@ -51,8 +51,9 @@ namespace JalraTor.Modules.Menu.ViewModels
             set 
             {
                 // Runs before SetProperty, so the session school changes even when the same item
-                // is selected again. A null value throws here.
-                session.EscuelaId = value.Id;
+                // is selected again. A null value clears the selection and keeps the session school.
+                if (value != null)
+                    session.EscuelaId = value.Id;
                 SetProperty(ref selectedEscuela, value); 
             }
         }
@@ -84,11 +85,10 @@ namespace JalraTor.Modules.Menu.ViewModels
                 // The collection is cleared and refilled in place instead of replaced, so bindings
                 // to Escuelas keep the same instance.
                 escuelas.Clear();
-                escuelas.AddRange(auxEscuelas);
-                // First throws when no loaded school has the session's EscuelaId, including when
-                // the list comes back empty. The progress bar then stays on and neither option is
-                // made visible.
-                SelectedEscuela = escuelas.First(x => x.Id == session.EscuelaId);
+                escuelas.AddRange(auxEscuelas ?? new List<EscuelasOutPut>());
+                // Nothing is selected when no loaded school has the session's EscuelaId, including
+                // when the list comes back empty or the request fails.
+                SelectedEscuela = escuelas.FirstOrDefault(x => x.Id == session.EscuelaId);
                 SelectEscuelaVisible = Visibility.Visible;
                 ConfiguracionOptionVisible = Visibility.Visible;
                 eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);

@@ -59,7 +59,7 @@ namespace Mes.Domain.Dto.Alumnos
         public string Apellidos { get; set; }
         public string Alergias { get; set; }
         public string Observaciones { get; set; }
-        public DateTime FechaNacimiento { get; set; }
+        public DateTime? FechaNacimiento { get; set; }
         public Sexo Sexo { get; set; }
         public TipoSangre TipoSangre { get; set; }
         public int GrupoId { get; set; }
