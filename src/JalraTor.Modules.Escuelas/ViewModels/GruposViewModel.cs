@@ -49,9 +49,9 @@ public class GruposViewModel : BindableBase, INavigationAware
     /// </summary>
     void ExecuteEditGrupo(GruposOutputDto parameter)
     {
-        NavigationParameters navegationParameters = new NavigationParameters();
-        navegationParameters.Add("Grupo", parameter);
-        regionManager.RequestNavigate("ContentRegion", Core.ViewNames.IUGrupoView, navegationParameters);
+        NavigationParameters navigationParameters = new NavigationParameters();
+        navigationParameters.Add("Grupo", parameter);
+        regionManager.RequestNavigate("ContentRegion", Core.ViewNames.IUGrupoView, navigationParameters);
     }
 
     private DelegateCommand _agregarGrupo;

@@ -41,7 +41,7 @@ namespace JalraTor.Modules.Main.ViewModels
         /// Both panels start hidden and are reset to hidden on every navigation; a search shows
         /// exactly one of them.
         /// </summary>
-        private System.Windows.Visibility contendorVisible = Visibility.Hidden;
+        private System.Windows.Visibility contenedorVisible = Visibility.Hidden;
         private System.Windows.Visibility altaVisible = Visibility.Hidden;
         /// <summary>
         /// Holds either the found guardian or the blank form for a new one; a failed search sets it
@@ -49,10 +49,10 @@ namespace JalraTor.Modules.Main.ViewModels
         /// </summary>
         private TutorOutPut tutor = new TutorOutPut();
 
-        public Visibility ContendorVisible
+        public Visibility ContenedorVisible
         {
-            get => contendorVisible;
-            set { SetProperty(ref contendorVisible, value); }
+            get => contenedorVisible;
+            set { SetProperty(ref contenedorVisible, value); }
         }
 
         public Visibility AltaVisible
@@ -129,7 +129,7 @@ namespace JalraTor.Modules.Main.ViewModels
 
                 if (resultado != null && resultado.Any())
                 {
-                    ContendorVisible = Visibility.Visible;
+                    ContenedorVisible = Visibility.Visible;
                     AltaVisible = Visibility.Hidden;
                     // Only the first match is used when several guardians share the phone.
                     Tutor = resultado.First();
@@ -138,7 +138,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 {
                     // No match switches to the registration form with empty fields.
                     AltaVisible = Visibility.Visible;
-                    ContendorVisible = Visibility.Hidden;
+                    ContenedorVisible = Visibility.Hidden;
                     Tutor = new TutorOutPut();
                 }
             }
@@ -146,7 +146,7 @@ namespace JalraTor.Modules.Main.ViewModels
             {
                 MessageBox.Show($"Ocurrió un error al realizar la búsqueda: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 AltaVisible = Visibility.Visible;
-                ContendorVisible = Visibility.Hidden;
+                ContenedorVisible = Visibility.Hidden;
                 // After an error the registration form shows while Tutor is null, so the type
                 // selection does not reach any guardian until a search succeeds.
                 Tutor = null;
@@ -317,7 +317,7 @@ namespace JalraTor.Modules.Main.ViewModels
         {
             // Panels are hidden first so a reused instance never shows results from the previous
             // student.
-            ContendorVisible = Visibility.Hidden;
+            ContenedorVisible = Visibility.Hidden;
             AltaVisible = Visibility.Hidden;
 
             if (!navigationContext.Parameters.ContainsKey("Alumno"))

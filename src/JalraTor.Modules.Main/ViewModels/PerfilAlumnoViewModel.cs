@@ -36,7 +36,7 @@ namespace JalraTor.Modules.Main.ViewModels
             set { SetProperty(ref selectImprimirVisible, value); }
         }
 
-        #region Rerefire Services
+        #region Services
         IRequestor requestor;
         DesktopSession session;
         IRegionManager regionManager;
@@ -349,9 +349,9 @@ namespace JalraTor.Modules.Main.ViewModels
             if (foto.Height > 800)
             {
                 var factor = 800.0 / foto.Height;
-                var witdh = foto.Width * factor;
+                var width = foto.Width * factor;
                 using var original = foto;
-                foto = MediaUtils.ResizeImage(foto, (int)witdh, 800);
+                foto = MediaUtils.ResizeImage(foto, (int)width, 800);
             }
 
             eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);

@@ -40,7 +40,7 @@ namespace JalraTor.Modules.Main.ViewModels
         #endregion
 
         #region Profesores
-        private List<RegistroProfesorOut> registroProfesorOutsBackUp;
+        private List<RegistroProfesorOut> registroProfesorOutsBackup;
         private ObservableCollection<RegistroProfesorOut> listaReporteProfesores;
         private ObservableCollection<HelpSelector> gruposProfesores;
         private HelpSelector filterGruposProfesoresSelected;
@@ -125,7 +125,7 @@ namespace JalraTor.Modules.Main.ViewModels
         }
 
         #region Alumnos
-        public ObservableCollection<RegistroAlumnoOut> ListaReportelumnos
+        public ObservableCollection<RegistroAlumnoOut> ListaReporteAlumnos
         {
             get { return listaReporteAlumnos; }
             set { SetProperty(ref listaReporteAlumnos, value); }
@@ -150,7 +150,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     // Filters always start from the full backup list, never from the list
                     // currently shown, so switching groups does not narrow the result step by
                     // step.
-                    ListaReportelumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup.Where(x => x.GrupoId == value.Id));
+                    ListaReporteAlumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup.Where(x => x.GrupoId == value.Id));
                     FilterTurnoAlumnoSelected = null;
                 }
 
@@ -173,7 +173,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 {
                     // Shift options carry no Id, so matching is done on the display text that was
                     // copied from Turno.
-                    ListaReportelumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup.Where(x => x.Turno == value.Display));
+                    ListaReporteAlumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup.Where(x => x.Turno == value.Display));
                     FilterGrupoAlumnoSelected = null;
                 }
 
@@ -202,7 +202,7 @@ namespace JalraTor.Modules.Main.ViewModels
             {
                 if (value is not null)
                 {
-                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackUp.Where(x => x.GrupoId == value.Id));
+                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackup.Where(x => x.GrupoId == value.Id));
                     FilterTurnoProfesoresSelected = null;
                 }
 
@@ -223,7 +223,7 @@ namespace JalraTor.Modules.Main.ViewModels
             {
                 if (value is not null)
                 {
-                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackUp.Where(x => x.Turno == value.Display));
+                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackup.Where(x => x.Turno == value.Display));
                     FilterGruposProfesoresSelected = null;
                 }
 
@@ -291,7 +291,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     // Converts each record once, right after the fetch, because the filters later
                     // read from this same backup list.
                     registroAlumnoOutsBackup.ForEach(x => x.UtcToLocalTime());
-                    ListaReportelumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup);
+                    ListaReporteAlumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup);
                     var selectorGruposAlumnoEntrada = registroAlumnoOutsBackup.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
                     // DistinctBy already keeps one entry per GrupoId; the HashSet adds nothing
                     // beyond that unless HelpSelector overrides equality.
@@ -307,7 +307,7 @@ namespace JalraTor.Modules.Main.ViewModels
 
                     registroAlumnoOutsBackup = await requestor.SendRequest<List<RegistroAlumnoOut>>(Method.Post, "api/Reportes/RegistrosAlumnos", registrosRequestDto) ?? new List<RegistroAlumnoOut>();
                     registroAlumnoOutsBackup.ForEach(x => x.UtcToLocalTime());
-                    ListaReportelumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup);
+                    ListaReporteAlumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup);
                     var selectorGruposAlumnosSalida = registroAlumnoOutsBackup.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
                     GruposAlumnos = new ObservableCollection<HelpSelector>(selectorGruposAlumnosSalida.DistinctBy(x => x.Id));
                     var selectorTurnosAlumnosSalida = registroAlumnoOutsBackup.Select(x => new HelpSelector { Display = x.Turno });
@@ -317,24 +317,24 @@ namespace JalraTor.Modules.Main.ViewModels
                 case TiposReportes.LLEGADAS_PROFESORES:
                     registrosRequestDto.Accion = AccionRegistro.ENTRADA;
 
-                    registroProfesorOutsBackUp = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto) ?? new List<RegistroProfesorOut>();
-                    registroProfesorOutsBackUp.ForEach(x => x.UtcToLocalTime());
-                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackUp);
-                    var selectorGruposProfesoresEntrada = registroProfesorOutsBackUp.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
+                    registroProfesorOutsBackup = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto) ?? new List<RegistroProfesorOut>();
+                    registroProfesorOutsBackup.ForEach(x => x.UtcToLocalTime());
+                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackup);
+                    var selectorGruposProfesoresEntrada = registroProfesorOutsBackup.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
                     GruposProfesores = new ObservableCollection<HelpSelector>(selectorGruposProfesoresEntrada.DistinctBy(x => x.Id));
-                    var selectorTurnosProfesoresEntrada = registroProfesorOutsBackUp.Select(x => new HelpSelector { Display = x.Turno });
+                    var selectorTurnosProfesoresEntrada = registroProfesorOutsBackup.Select(x => new HelpSelector { Display = x.Turno });
                     TurnosProfesores = new ObservableCollection<HelpSelector>(selectorTurnosProfesoresEntrada.DistinctBy(x => x.Display));
                     ProfesoresVisibility = Visibility.Visible;
                     break;
                 case TiposReportes.SALIDAS_PROFESORES:
                     registrosRequestDto.Accion = AccionRegistro.SALIDA;
 
-                    registroProfesorOutsBackUp = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto) ?? new List<RegistroProfesorOut>();
-                    registroProfesorOutsBackUp.ForEach(x => x.UtcToLocalTime());
-                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackUp);
-                    var selectorGruposProfesoresSalida = registroProfesorOutsBackUp.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
+                    registroProfesorOutsBackup = await requestor.SendRequest<List<RegistroProfesorOut>>(Method.Post, "api/Reportes/RegistrosProfesores", registrosRequestDto) ?? new List<RegistroProfesorOut>();
+                    registroProfesorOutsBackup.ForEach(x => x.UtcToLocalTime());
+                    ListaReporteProfesores = new ObservableCollection<RegistroProfesorOut>(registroProfesorOutsBackup);
+                    var selectorGruposProfesoresSalida = registroProfesorOutsBackup.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
                     GruposProfesores = new ObservableCollection<HelpSelector>(selectorGruposProfesoresSalida.DistinctBy(x => x.Id));
-                    var selectorTurnosProfesoresSalida = registroProfesorOutsBackUp.Select(x => new HelpSelector { Display = x.Turno });
+                    var selectorTurnosProfesoresSalida = registroProfesorOutsBackup.Select(x => new HelpSelector { Display = x.Turno });
                     TurnosProfesores = new ObservableCollection<HelpSelector>(selectorTurnosProfesoresSalida.DistinctBy(x => x.Display));
                     ProfesoresVisibility = Visibility.Visible;
                     break;
@@ -374,7 +374,7 @@ namespace JalraTor.Modules.Main.ViewModels
         {
             // Clear empties the bound collections in place. That only works because the
             // constructor creates them and no code path ever sets them to null.
-            ListaReportelumnos.Clear();
+            ListaReporteAlumnos.Clear();
             ListaReporteProfesores.Clear();
             AlumnosVisibility = Visibility.Collapsed;
             ProfesoresVisibility = Visibility.Collapsed;

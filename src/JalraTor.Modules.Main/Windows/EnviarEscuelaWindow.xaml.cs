@@ -63,7 +63,7 @@ namespace JalraTor.Modules.Main.Windows
         {
             EnviarEmailDto email = new EnviarEmailDto
             {
-                Subject = lbl_Asunto.Text,
+                Subject = bx_Asunto.Text,
                 Text = bx_observaciones.Text,
                 EscuelaId = session.EscuelaId,
                 AgregadoPor = session.ModeradorId,

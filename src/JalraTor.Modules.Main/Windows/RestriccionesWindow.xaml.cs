@@ -47,7 +47,7 @@ namespace JalraTor.Modules.Main.Windows
             // The route takes the tutor id first, then the student id.
             AlumnoTutorOutput alumnoTutorOutput = await requestor.SendRequest<AlumnoTutorOutput>(Method.Get, $"api/AlumnosTutores/{tutorId}/{alumnoId}");
             alumnoTutor = alumnoTutorOutput;
-            lbl_Alumo.Content = alumnoTutor.Alumno.Nombre + " " + alumnoTutor.Alumno.Apellidos;
+            lbl_Alumno.Content = alumnoTutor.Alumno.Nombre + " " + alumnoTutor.Alumno.Apellidos;
             lbl_tutor.Content = alumnoTutor.Tutor.Nombre + " " + alumnoTutor.Tutor.Apellido;
 
             // Maps the boolean onto the options, for example true selects "SI" and false selects

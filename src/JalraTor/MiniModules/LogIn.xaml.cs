@@ -43,7 +43,7 @@ namespace JalraTor.MiniModules
             LoginBtn.IsEnabled = false;
             LoginDto loginDto = new LoginDto()
             {
-                UserName = usurio_input.Text,
+                UserName = usuario_input.Text,
                 HashUserPass = pass_input.Password.HashString(),
             };
 
@@ -77,7 +77,7 @@ namespace JalraTor.MiniModules
             {
                 // Enter in the user box moves focus to the password; Enter in the password box
                 // submits only while the button is enabled.
-                if(usurio_input.IsFocused)
+                if(usuario_input.IsFocused)
                 {
                     pass_input.Focus();
                 }
