@@ -67,7 +67,7 @@ public class IUGrupoViewModel : ViewModelBase, INavigationAware
 
             // Values are uppercased and trimmed, e.g. " 1a " becomes "1A"; the later ToUpper calls
             // leave them unchanged.
-            var o = new { NombreGrupo = grupoOutput.NombreGrupo.ToUpper().Trim(), Turno = grupoOutput.Turno.ToUpper().Trim(), Nivel = grupoOutput.Nivel?.ToUpper().Trim(), EscuelaId = session.EscuelaId };
+            var normalized = new { NombreGrupo = grupoOutput.NombreGrupo.ToUpper().Trim(), Turno = grupoOutput.Turno.ToUpper().Trim(), Nivel = grupoOutput.Nivel?.ToUpper().Trim(), EscuelaId = session.EscuelaId };
 
             GruposOutputDto? result;
 
@@ -78,10 +78,10 @@ public class IUGrupoViewModel : ViewModelBase, INavigationAware
                 // Nuevo grupo
                 var newData = new InsertGrupoEscuela()
                 {
-                    NombreGrupo = o.NombreGrupo.ToUpper(),
-                    Turno = o.Turno.ToUpper(),
-                    Nivel = o.Nivel?.ToUpper(),
-                    EscuelaId = o.EscuelaId,
+                    NombreGrupo = normalized.NombreGrupo.ToUpper(),
+                    Turno = normalized.Turno.ToUpper(),
+                    Nivel = normalized.Nivel?.ToUpper(),
+                    EscuelaId = normalized.EscuelaId,
                     AgregadoPor = session.ModeradorId
                 };
 
@@ -95,10 +95,10 @@ public class IUGrupoViewModel : ViewModelBase, INavigationAware
                 var updateData = new UpdateGruposDto()
                 {
                     Id = grupoOutput.Id,
-                    NombreGrupo = o.NombreGrupo.ToUpper(),
-                    Turno = o.Turno.ToUpper(),
-                    Nivel = o.Nivel?.ToUpper(),
-                    EscuelaId = o.EscuelaId,
+                    NombreGrupo = normalized.NombreGrupo.ToUpper(),
+                    Turno = normalized.Turno.ToUpper(),
+                    Nivel = normalized.Nivel?.ToUpper(),
+                    EscuelaId = normalized.EscuelaId,
                     ModificadoPor = session.ModeradorId
                 };
 

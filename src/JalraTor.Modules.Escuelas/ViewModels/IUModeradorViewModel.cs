@@ -128,7 +128,7 @@ namespace JalraTor.Modules.Escuelas.ViewModels
                     // name instead of letting Parse throw.
                     permissions = (from x in SelectorHelper
                                 where x.Selected && Enum.IsDefined(typeof(Rol), x.Display)
-                                select (Rol)Enum.Parse(typeof(Rol), x.Display!)).ToList();
+                                select Enum.Parse<Rol>(x.Display!)).ToList();
                 }
                 catch (Exception ex)
                 {

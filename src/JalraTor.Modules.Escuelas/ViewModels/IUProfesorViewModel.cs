@@ -15,7 +15,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using ImageApp = System.Windows.Media.ImageSource;
+using System.Windows.Media;
 
 namespace JalraTor.Modules.Escuelas.ViewModels;
 
@@ -39,8 +39,8 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
     }
 
     // DTO para Profesor
-    private Mes.Domain.Dto.Escuelas.ProfesoresOutput profesorOutput;
-    public Mes.Domain.Dto.Escuelas.ProfesoresOutput ProfesorOutput
+    private ProfesoresOutput profesorOutput;
+    public ProfesoresOutput ProfesorOutput
     {
         get => profesorOutput;
         set => SetProperty(ref profesorOutput, value);
@@ -69,24 +69,24 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         }
     }
 
-    private ImageApp fotoProfesor;
-    public ImageApp FotoProfesor
+    private ImageSource fotoProfesor;
+    public ImageSource FotoProfesor
     {
         get => fotoProfesor;
         set => SetProperty(ref fotoProfesor, value);
     }
 
     // Lista de grupos para el selector
-    private List<Mes.Domain.Dto.Escuelas.GruposOutputDto> grupos;
-    public List<Mes.Domain.Dto.Escuelas.GruposOutputDto> Grupos
+    private List<GruposOutputDto> grupos;
+    public List<GruposOutputDto> Grupos
     {
         get => grupos;
         set => SetProperty(ref grupos, value);
     }
 
     // Grupo seleccionado
-    private Mes.Domain.Dto.Escuelas.GruposOutputDto selectedGrupo;
-    public Mes.Domain.Dto.Escuelas.GruposOutputDto SelectedGrupo
+    private GruposOutputDto selectedGrupo;
+    public GruposOutputDto SelectedGrupo
     {
         get => selectedGrupo;
         set => SetProperty(ref selectedGrupo, value);
@@ -131,8 +131,8 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
     /// </summary>
     async void ExecuteTomarFoto()
     {
-        OSCameraFoto oSCameraFoto = new OSCameraFoto();
-        var result = oSCameraFoto.ShowDialog();
+        OSCameraFoto cameraWindow = new OSCameraFoto();
+        var result = cameraWindow.ShowDialog();
         // A dialog closed without a result (null) and a cancelled dialog (false) both abort before
         // anything is sent.
         if (!result.HasValue)
@@ -145,7 +145,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         }
 
         eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
-        var capturedFoto = oSCameraFoto.GetCapturedFoto();
+        var capturedFoto = cameraWindow.GetCapturedFoto();
         // The upload needs ProfesorOutput.Id. For a teacher not yet saved, the Id is 0.
         var fotoUpsert = new UpsrtFotoDto
         {
@@ -241,7 +241,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         {
             if (string.IsNullOrWhiteSpace(campo.Value))
             {
-                System.Windows.MessageBox.Show($"El campo {campo.Key} es requerido");
+                MessageBox.Show($"El campo {campo.Key} es requerido");
                 return;
             }
         }
@@ -306,13 +306,13 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
             }
             else
             {
-                System.Windows.MessageBox.Show("El profesor no se pudo guardar.");
+                MessageBox.Show("El profesor no se pudo guardar.");
             }
         }
         catch (Exception ex)
         {
             eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);
-            System.Windows.MessageBox.Show($"Error al guardar cambios: {ex.Message}");
+            MessageBox.Show($"Error al guardar cambios: {ex.Message}");
         }
     }
 
@@ -354,12 +354,12 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
     {
         eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
 
-        var fetchedGroups = await requestor.SendRequest<List<Mes.Domain.Dto.Escuelas.GruposOutputDto>>(
+        var fetchedGroups = await requestor.SendRequest<List<GruposOutputDto>>(
             Method.Get, $"api/Escuelas/Grupos/xEscuela/{session.EscuelaId}", null
         );
         Grupos = fetchedGroups != null
-            ? new List<Mes.Domain.Dto.Escuelas.GruposOutputDto>(fetchedGroups)
-            : new List<Mes.Domain.Dto.Escuelas.GruposOutputDto>();
+            ? new List<GruposOutputDto>(fetchedGroups)
+            : new List<GruposOutputDto>();
 
         // Without groups the form is not set up at all. ProfesorOutput and the type list stay as
         // they were, because every save needs a selected group.
@@ -372,13 +372,12 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
 
         // The type names come from the enum names and are parsed back with ParseTipoProfesor when
         // selected.
-        var _tipoProfesor = Enum.GetNames(typeof(TipoProfesor)).ToList();
-        TipoProfesorNames = new ObservableCollection<string>(_tipoProfesor);
+        TipoProfesorNames = new ObservableCollection<string>(Enum.GetNames(typeof(TipoProfesor)));
 
         if (navigationContext.Parameters.ContainsKey("Profesor"))
         {
             Title = "Editando Profesor";
-            ProfesorOutput = navigationContext.Parameters.GetValue<Mes.Domain.Dto.Escuelas.ProfesoresOutput>("Profesor");
+            ProfesorOutput = navigationContext.Parameters.GetValue<ProfesoresOutput>("Profesor");
 
             // This must run after ProfesorOutput is assigned, because the TipoProfesorSelected
             // setter writes into it.
@@ -398,7 +397,7 @@ public class IUProfesorViewModel : ViewModelBase, INavigationAware
         else
         {
             Title = "Nuevo Profesor";
-            ProfesorOutput = new Mes.Domain.Dto.Escuelas.ProfesoresOutput();
+            ProfesorOutput = new ProfesoresOutput();
             SelectedGrupo = Grupos.First();
             if (TipoProfesorNames.Count > 0)
             {

@@ -25,8 +25,8 @@ public class ProfesoresViewModel : BindableBase, INavigationAware
     private readonly DesktopSession session;
     private readonly IEventAggregator eventAggregator;
 
-    private ObservableCollection<Mes.Domain.Dto.Escuelas.ProfesoresOutput> profesores;
-    public ObservableCollection<Mes.Domain.Dto.Escuelas.ProfesoresOutput> Profesores
+    private ObservableCollection<ProfesoresOutput> profesores;
+    public ObservableCollection<ProfesoresOutput> Profesores
     {
         get => profesores;
         set => SetProperty(ref profesores, value);
@@ -44,11 +44,11 @@ public class ProfesoresViewModel : BindableBase, INavigationAware
         this.eventAggregator = eventAggregator;
     }
 
-    private DelegateCommand<Mes.Domain.Dto.Escuelas.ProfesoresOutput> _editProfesor;
-    public DelegateCommand<Mes.Domain.Dto.Escuelas.ProfesoresOutput> EditProfesor =>
-        _editProfesor ?? (_editProfesor = new DelegateCommand<Mes.Domain.Dto.Escuelas.ProfesoresOutput>(ExecuteEditProfesor));
+    private DelegateCommand<ProfesoresOutput> _editProfesor;
+    public DelegateCommand<ProfesoresOutput> EditProfesor =>
+        _editProfesor ?? (_editProfesor = new DelegateCommand<ProfesoresOutput>(ExecuteEditProfesor));
 
-    void ExecuteEditProfesor(Mes.Domain.Dto.Escuelas.ProfesoresOutput parameter)
+    void ExecuteEditProfesor(ProfesoresOutput parameter)
     {
         // The "Profesor" key is what IUProfesorViewModel checks to enter edit mode. Without it a
         // new teacher is created.
@@ -79,7 +79,7 @@ public class ProfesoresViewModel : BindableBase, INavigationAware
             // Validar sesión y obtener ID de la escuela
             if (session == null || session.EscuelaId <= 0)
             {
-                System.Windows.MessageBox.Show("Sesión inválida. No se encontró un ID de escuela válido.", "Error",
+                MessageBox.Show("Sesión inválida. No se encontró un ID de escuela válido.", "Error",
                                 MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
@@ -87,7 +87,7 @@ public class ProfesoresViewModel : BindableBase, INavigationAware
             eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(true);
 
             // Obtener lista de profesores
-            var profesoresList = await requestor.SendRequest<List<Mes.Domain.Dto.Escuelas.ProfesoresOutput>>(
+            var profesoresList = await requestor.SendRequest<List<ProfesoresOutput>>(
                 Method.Get, $"api/Escuelas/Profesores/xEscuela/{session.EscuelaId}", null);
 
             // Verificar respuesta
@@ -96,12 +96,12 @@ public class ProfesoresViewModel : BindableBase, INavigationAware
                 MessageBox.Show("No se pudieron obtener los profesores.", "Error",
                                 MessageBoxButton.OK, MessageBoxImage.Warning);
                 // An empty collection replaces any earlier list when the fetch fails.
-                Profesores = new ObservableCollection<Mes.Domain.Dto.Escuelas.ProfesoresOutput>();
+                Profesores = new ObservableCollection<ProfesoresOutput>();
                 return;
             }
 
             // Ordenar y llenar colección observable
-            Profesores = new ObservableCollection<Mes.Domain.Dto.Escuelas.ProfesoresOutput>(
+            Profesores = new ObservableCollection<ProfesoresOutput>(
                 profesoresList.OrderBy(p => p.Apellidos)
             );
         }

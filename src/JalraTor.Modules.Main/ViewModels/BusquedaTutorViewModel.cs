@@ -338,8 +338,7 @@ namespace JalraTor.Modules.Main.ViewModels
 
             // The type list is rebuilt from the enum names on each visit; the selector's text is
             // parsed back with ParseTipoTutor.
-            var namesArray = Enum.GetNames(typeof(TipoTutores))?.ToList() ?? new List<string>();
-            var names = namesArray ?? new List<string>();
+            var names = Enum.GetNames(typeof(TipoTutores)).ToList();
 
 
             if (names.Count == 0)

@@ -380,8 +380,8 @@ namespace JalraTor.Modules.Main.ViewModels
         {
             // Uses the backing field alumnoOutput, so a student must already be loaded; parameter
             // is the guardian row the command was bound to.
-            var rw = new RestriccionesWindow(requestor, session, alumnoOutput.Id, parameter.Id);
-            rw.ShowDialog();
+            var restriccionesWindow = new RestriccionesWindow(requestor, session, alumnoOutput.Id, parameter.Id);
+            restriccionesWindow.ShowDialog();
         }
 
         private DelegateCommand _imprimirCredencial;

@@ -133,7 +133,7 @@ namespace JalraTor.Modules.Main.ViewModels
             TutorOutPut result = null;
             try
             {
-                var dt = new UpdateTutorDto
+                var tutorDto = new UpdateTutorDto
                 {
                     Id = TutorOutput.Id,
                     Nombre = TutorOutput.Nombre?.ToUpper(),
@@ -145,7 +145,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 };
                 // A null result here falls through to the failure message below, the same as an
                 // exception. The progress bar is cleared in finally on every path.
-                result = await _requestor.SendRequest<TutorOutPut>(Method.Put, "api/Alumnos/Tutores", dt);
+                result = await _requestor.SendRequest<TutorOutPut>(Method.Put, "api/Alumnos/Tutores", tutorDto);
             }
             catch (Exception ex)
             {
@@ -170,7 +170,7 @@ namespace JalraTor.Modules.Main.ViewModels
         }
         
         private DelegateCommand<AlumnosOutput> _editarAlumno;
-        public DelegateCommand<AlumnosOutput> EditarAlumno => _editarAlumno ??= new DelegateCommand<AlumnosOutput>((ExecuteEditarAlumno));
+        public DelegateCommand<AlumnosOutput> EditarAlumno => _editarAlumno ??= new DelegateCommand<AlumnosOutput>(ExecuteEditarAlumno);
         
         private void ExecuteEditarAlumno(AlumnosOutput parameter)
         { 
@@ -201,7 +201,7 @@ namespace JalraTor.Modules.Main.ViewModels
             
             var photoBytes = cameraWindow.GetCapturedFoto();
             
-            var dt = new UpsrtFotoDto
+            var fotoDto = new UpsrtFotoDto
             {
                 Id = TutorOutput.Id,
                 Base64String = Convert.ToBase64String(photoBytes),
@@ -209,11 +209,11 @@ namespace JalraTor.Modules.Main.ViewModels
             // Unlike GuardarCambios there is no try/finally here. If the request throws, the
             // progress bar stays shown and the async void method raises the exception on the UI
             // context.
-            var result_1 = await _requestor.SendRequest<string>(Method.Put, "api/Alumnos/Tutores/UpsertFoto", dt);
+            var fotoUrl = await _requestor.SendRequest<string>(Method.Put, "api/Alumnos/Tutores/UpsertFoto", fotoDto);
             
             _eventAggregator.GetEvent<RequestProgressBarEvent>().Publish(false);
             
-            if (result_1 == null)
+            if (fotoUrl == null)
             {
                 MessageBox.Show("Error subiendo la foto!");
                 return;
@@ -221,7 +221,7 @@ namespace JalraTor.Modules.Main.ViewModels
             MessageBox.Show("Foto actualizada con exito!");
             // The server's string reply is used as an absolute image URI. Unlike OnNavigatedTo, a
             // malformed value is not caught here.
-            FotoTutor = new BitmapImage(new Uri(result_1));
+            FotoTutor = new BitmapImage(new Uri(fotoUrl));
         }
         private DelegateCommand _subirFoto;
         public DelegateCommand SubirFoto => _subirFoto ??= new DelegateCommand(ExecuteSubirFoto);
@@ -246,13 +246,13 @@ namespace JalraTor.Modules.Main.ViewModels
             var saveBytes = MediaUtils.BitMapToBytes(file);
             file.Dispose();
 
-            var dt = new UpsrtFotoDto
+            var fotoDto = new UpsrtFotoDto
             {
                 Id = TutorOutput.Id,
                 Base64String = Convert.ToBase64String(saveBytes),
             };
             // No progress bar is published for this upload, unlike in TomarFoto.
-            var result = await _requestor.SendRequest<string>(Method.Put, "api/Alumnos/Tutores/UpsertFoto", dt);
+            var result = await _requestor.SendRequest<string>(Method.Put, "api/Alumnos/Tutores/UpsertFoto", fotoDto);
             if (result == null)
             {
                 MessageBox.Show("Error subiendo la foto!");
@@ -271,8 +271,7 @@ namespace JalraTor.Modules.Main.ViewModels
         {
             // The type names are rebuilt on every navigation so the list is present even when no
             // "Tutor" parameter is passed.
-            var tipoTutorNames = new ObservableCollection<string>(Enum.GetNames(typeof(TipoTutores)) ?? Enumerable.Empty<string>());
-            TipoTutorNames = tipoTutorNames;
+            TipoTutorNames = new ObservableCollection<string>(Enum.GetNames(typeof(TipoTutores)));
 
             // Without a "Tutor" parameter the previous TutorOutput, Alumnos and photo are left in
             // place.

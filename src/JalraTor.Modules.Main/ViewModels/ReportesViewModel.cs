@@ -94,7 +94,7 @@ namespace JalraTor.Modules.Main.ViewModels
                 // any other value; null leaves the previous selectedTipoReporte in place.
                 SetProperty(ref selectedReporte, value);
                 if (value != null)
-                    selectedTipoReporte = (TiposReportes)Enum.Parse(typeof(TiposReportes), value);
+                    selectedTipoReporte = Enum.Parse<TiposReportes>(value);
             }
         }
 
@@ -293,9 +293,7 @@ namespace JalraTor.Modules.Main.ViewModels
                     registroAlumnoOutsBackup.ForEach(x => x.UtcToLocalTime());
                     ListaReporteAlumnos = new ObservableCollection<RegistroAlumnoOut>(registroAlumnoOutsBackup);
                     var selectorGruposAlumnoEntrada = registroAlumnoOutsBackup.Select(x => new HelpSelector { Id = x.GrupoId, Display = x.Grupo });
-                    // DistinctBy already keeps one entry per GrupoId; the HashSet adds nothing
-                    // beyond that unless HelpSelector overrides equality.
-                    GruposAlumnos = new ObservableCollection<HelpSelector>(new HashSet<HelpSelector>(selectorGruposAlumnoEntrada.DistinctBy(x => x.Id)));
+                    GruposAlumnos = new ObservableCollection<HelpSelector>(selectorGruposAlumnoEntrada.DistinctBy(x => x.Id));
                     // Each distinct Turno becomes one shift option; records with equal shift text
                     // share a single entry.
                     var selectorTurnosAlumnosEntrada = registroAlumnoOutsBackup.Select(x => new HelpSelector { Display = x.Turno });
@@ -350,7 +348,7 @@ namespace JalraTor.Modules.Main.ViewModels
         {
             // Resets to the first enum value and clears the selected text through the property, so
             // the combo box shows no selection and consulting asks for a report type again.
-            selectedTipoReporte = 0;
+            selectedTipoReporte = TiposReportes.LLEGADAS_ALUMNOS;
             SelectedReporte = null;
             ClearState();
         }

@@ -52,8 +52,7 @@ namespace JalraTor.Modules.Main.Windows
         /// </summary>
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            EscuelasOutPut EscuelaOut = (await requestor.SendRequest<EscuelasOutPut>(Method.Get, $"api/Escuelas/{session.EscuelaId}"));
-            Escuela = EscuelaOut;
+            Escuela = await requestor.SendRequest<EscuelasOutPut>(Method.Get, $"api/Escuelas/{session.EscuelaId}");
         }
         /// <summary>
         /// Builds the e-mail from the subject and body boxes and sends it to the session's school,

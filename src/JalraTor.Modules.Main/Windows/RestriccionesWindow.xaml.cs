@@ -45,8 +45,7 @@ namespace JalraTor.Modules.Main.Windows
         {
             combo_tieneRes.ItemsSource = comboOptions;
             // The route takes the tutor id first, then the student id.
-            AlumnoTutorOutput alumnoTutorOutput = await requestor.SendRequest<AlumnoTutorOutput>(Method.Get, $"api/AlumnosTutores/{tutorId}/{alumnoId}");
-            alumnoTutor = alumnoTutorOutput;
+            alumnoTutor = await requestor.SendRequest<AlumnoTutorOutput>(Method.Get, $"api/AlumnosTutores/{tutorId}/{alumnoId}");
             lbl_Alumno.Content = alumnoTutor.Alumno.Nombre + " " + alumnoTutor.Alumno.Apellidos;
             lbl_tutor.Content = alumnoTutor.Tutor.Nombre + " " + alumnoTutor.Tutor.Apellido;
 
@@ -62,7 +61,7 @@ namespace JalraTor.Modules.Main.Windows
             RestriccionesAlumnoTutor alumnoTutorDto = new RestriccionesAlumnoTutor
             {
                 Id = alumnoTutor.Id,
-                Restricciones = combo_tieneRes.SelectedItem.ToString() == "SI" ? true : false,
+                Restricciones = combo_tieneRes.SelectedItem.ToString() == "SI",
                 Observaciones = bx_observaciones.Text,
                 ModificadoPor = session.ModeradorId,
 
