@@ -1,6 +1,6 @@
 // Working replacement for the program's web API (the real one cannot be had here): ASP.NET Core
 // minimal API over the in-memory Store, with Mes.Domain's DTOs on the wire. Only the endpoints the
-// program calls (inventory section 3), plus api/Notificaciones/Escuela used by EmailService.
+// program calls, plus api/Notificaciones/Escuela used by EmailService.
 // Every api/ route except the log-in needs "Authorization: Bearer <token>" of an issued token;
 // the photos (/fotos/N.png) and the credential pages (/credenciales/...) are opened without one.
 using System.Security.Cryptography;
