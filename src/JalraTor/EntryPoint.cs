@@ -9,7 +9,7 @@ namespace JalraTor
         {
             // Must run before App.Main so Velopack install and update hooks can act and exit
             // before WPF starts.
-            VelopackApp.Build().Run(); //This method must me called first thing in the app startup, if other classes are initializing they are not called
+            VelopackApp.Build().Run(); //This method must be called first thing in the app startup, if other classes are initializing they are not called
             App.Main();
         }
     }

@@ -232,11 +232,9 @@ namespace JalraTor.Modules.Main.ViewModels
             }
 
             // 3) Enums
-            var enumSexo = Enum.GetNames(typeof(Sexo)).ToList();
-            SexoNames = new ObservableCollection<string>(enumSexo ?? new List<string>());
+            SexoNames = new ObservableCollection<string>(Enum.GetNames(typeof(Sexo)));
 
-            var enumTipoSangre = Enum.GetNames(typeof(TipoSangre)).ToList();
-            TipoSangreNames = new ObservableCollection<string>(enumTipoSangre ?? new List<string>());
+            TipoSangreNames = new ObservableCollection<string>(Enum.GetNames(typeof(TipoSangre)));
 
             // A new AlumnoOutput on every navigation discards any earlier input. It must come
             // before the Sexo and TipoSangre selections, whose setters write into it.

@@ -96,9 +96,9 @@ namespace JalraTor.Modules.Main.ViewModels
                 List<int> ids = new List<int> { session.EscuelaId };
                 // Joins the ids as repeated query keys. With a school id of 5 this yields "ids=5",
                 // so the URL ends in "xEscuela?ids=5".
-                string _ids = string.Join("&", ids.Select(id => $"ids={id}"));
+                string escuelaQuery = string.Join("&", ids.Select(id => $"ids={id}"));
                 NotificacionesEscuela = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(
-                    Method.Get, $"api/Notificaciones/xEscuela?{_ids}");
+                    Method.Get, $"api/Notificaciones/xEscuela?{escuelaQuery}");
 
                 // A null response becomes an empty collection, so the bound list is never null
                 // after a successful load.
@@ -120,14 +120,14 @@ namespace JalraTor.Modules.Main.ViewModels
                 if (grupoIds.Count > 0)
                 {
                     // Armar los query params: idg=1&idg=2&...
-                    string _idsg = string.Join("&", grupoIds.Select(id => $"idg={id}"));
+                    string grupoQuery = string.Join("&", grupoIds.Select(id => $"idg={id}"));
 
                     // ---------------------------
                     // 3) Llamar a NotificacionesGrupo con varios idg
                     // ---------------------------
                     NotificacionesGrupo = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(
                         Method.Get,
-                        $"api/Notificaciones/xGrupo?{_idsg}"
+                        $"api/Notificaciones/xGrupo?{grupoQuery}"
                     );
                     if (NotificacionesGrupo == null)
                         NotificacionesGrupo = new ObservableCollection<NotificacionesOutput>();
@@ -153,14 +153,14 @@ namespace JalraTor.Modules.Main.ViewModels
                 if (alumnoIds.Count > 0)
                 {
                     // Query params: ida=1&ida=2&...
-                    string _idsa = string.Join("&", alumnoIds.Select(id => $"ida={id}"));
+                    string alumnoQuery = string.Join("&", alumnoIds.Select(id => $"ida={id}"));
 
                     // ---------------------------
                     // 5) Llamar a NotificacionesAlumno con varios ida
                     // ---------------------------
                     NotificacionesAlumno = await requestor.SendRequest<ObservableCollection<NotificacionesOutput>>(
                         Method.Get,
-                        $"api/Notificaciones/xAlumno?{_idsa}"
+                        $"api/Notificaciones/xAlumno?{alumnoQuery}"
                     );
                     if (NotificacionesAlumno == null)
                         NotificacionesAlumno = new ObservableCollection<NotificacionesOutput>();

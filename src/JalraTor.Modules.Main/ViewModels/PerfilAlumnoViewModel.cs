@@ -442,11 +442,9 @@ namespace JalraTor.Modules.Main.ViewModels
 
             // The combo boxes show the enum member names as strings; ParseSexo and ParseTipoSangre
             // turn the chosen string back into the enum.
-            var sexoEnumNames = Enum.GetNames(typeof(Sexo))?.ToList() ?? new List<string>();
-            SexoNames = new ObservableCollection<string>(sexoEnumNames);
+            SexoNames = new ObservableCollection<string>(Enum.GetNames(typeof(Sexo)));
 
-            var sangreEnumNames = Enum.GetNames(typeof(TipoSangre))?.ToList() ?? new List<string>();
-            TipoSangreNames = new ObservableCollection<string>(sangreEnumNames);
+            TipoSangreNames = new ObservableCollection<string>(Enum.GetNames(typeof(TipoSangre)));
 
             // Two ways in: a student object passed as "Alumno", or a reload by the Id of the
             // student already held, which covers coming back from another view.
